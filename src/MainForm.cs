@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
@@ -49,6 +50,11 @@ namespace UserManagementTool
         /// rejected or nothing was validated.
         /// </summary>
         private object orgData;
+        /// <summary>
+        /// The row's dirty flag as CellBeginEdit found it, _IsNew_ for a row that had none yet;
+        /// CellEndEdit records it for undo.
+        /// </summary>
+        private int orgIsDirty;
 
         private string securityFile = "";       //* セキュリティファイル名
         private DataGridHistory history;        //* Gridデータ履歴
@@ -1028,6 +1034,7 @@ namespace UserManagementTool
                         r["last_update"] = v["last_update"];
                         r["password"] = v["password"];
                         r["is_dirty"] = v["is_dirty"];
+                        r["last_update_int"] = v["last_update_int"];
 
                         dataSrc.Rows.InsertAt(r, (int)data["Row"]);
                     }
@@ -1071,11 +1078,15 @@ namespace UserManagementTool
         private void undoBtn_Click(object sender, EventArgs e)
         {
             if (history == null) return;
+
+            updateCell(history.Undo());
         }
 
         private void redoBtn_Click(object sender, EventArgs e)
         {
             if (history == null) return;
+
+            updateCell(history.Redo());
         }
 
         #region validateCell
@@ -1219,12 +1230,21 @@ namespace UserManagementTool
                         dataGridView1[ActLastUpdateColumn, e.RowIndex].Value = -1;
                     }
                 }
+                // Mono's combo cell commits the picked group's name; the column's value is its
+                // list position.
+                else if (e.ColumnIndex == GroupColumn && getGroupIndex(dataGridView1[e.ColumnIndex, e.RowIndex].Value.ToString()) != null)
+                {
+                    dataGridView1[e.ColumnIndex, e.RowIndex].Value = getGroupIndex(dataGridView1[e.ColumnIndex, e.RowIndex].Value.ToString());
+                }
 
                 if (this.isNullCell(e.RowIndex, IsDirtyFlagColumn) == false && isNullValue(dataGridView1[IsDirtyFlagColumn, e.RowIndex].Value))
                 {
                     isDirty = (int)dataGridView1[IsDirtyFlagColumn, e.RowIndex].Value;
                 }
                 dataGridView1[IsDirtyFlagColumn, e.RowIndex].Value = isDirty | _IsDirty_;
+
+                history.Add(new Dictionary<String, Object> { { "Row", e.RowIndex }, { "Column", e.ColumnIndex }, { "Value", this.orgData }, { "IsDirty", this.orgIsDirty } },
+                            new Dictionary<String, Object> { { "Row", e.RowIndex }, { "Column", e.ColumnIndex }, { "Value", dataGridView1[e.ColumnIndex, e.RowIndex].Value }, { "IsDirty", isDirty | _IsDirty_ } });
             }
             // Reset so the next edit must pass CellValidating again.
             isCurrentCellDirty = false;
@@ -1240,7 +1260,7 @@ namespace UserManagementTool
         {
             if (history == null) return;
 
-            if (e.RowIndex == dataGridView1.NewRowIndex || dataGridView1.IsCurrentCellDirty == false)
+            if (e.RowIndex == dataGridView1.NewRowIndex || Equals(e.FormattedValue, dataGridView1[e.ColumnIndex, e.RowIndex].FormattedValue))
             {
                 return;
             }
@@ -1293,9 +1313,10 @@ namespace UserManagementTool
         {
             if (history == null) return;
 
+            this.orgIsDirty = _IsNew_;
             if (isNullCell(e.RowIndex, IsDirtyFlagColumn) == false)
             {
-                int isDirty = (int)dataGridView1[IsDirtyFlagColumn, e.RowIndex].Value;
+                this.orgIsDirty = (int)dataGridView1[IsDirtyFlagColumn, e.RowIndex].Value;
             }
             this.orgData = dataGridView1.Rows[e.RowIndex].Cells[e.ColumnIndex].Value;
 
@@ -1329,11 +1350,20 @@ namespace UserManagementTool
                 }
 
                 int col = e.ColumnIndex;
+                Dictionary<String, Object> undo = new Dictionary<String, Object> { { "Row", HeaderRow }, { "Column", col }, { "Value", SortOrderNone } };
+                // A click sorts ascending, or descending when this column is already ascending.
+                string newOrder = SortOrderAscending;
                 if (dataGridView1.SortedColumn != null)
                 {
                     string order = this.sortOrderToString(dataGridView1.SortOrder);
                     int lastCol = dataGridView1.SortedColumn.Index;
+                    undo = new Dictionary<String, Object> { { "Row", HeaderRow }, { "Column", lastCol }, { "Value", order } };
+                    if (lastCol == col && order == SortOrderAscending)
+                    {
+                        newOrder = SortOrderDescending;
+                    }
                 }
+                history.Add(undo, new Dictionary<String, Object> { { "Row", HeaderRow }, { "Column", col }, { "Value", newOrder } });
                 // リフレッシュ
                 dataGridView1.Refresh();
             }
@@ -1378,11 +1408,15 @@ namespace UserManagementTool
                     cells["last_update"] = isNullValue(row.Cells[LastUpdateColumn].Value) ? "" : row.Cells[LastUpdateColumn].Value.ToString();
                     cells["password"] = isNullValue(row.Cells[ActPasswordColumn].Value) ? "" : row.Cells[ActPasswordColumn].Value.ToString();
                     cells["is_dirty"] = isNullValue(row.Cells[IsDirtyFlagColumn].Value) ? _IsNotDirty_ : (int)row.Cells[IsDirtyFlagColumn].Value;
+                    cells["last_update_int"] = row.Cells[ActLastUpdateColumn].Value;
 
                     DataRowView dataRow = row.DataBoundItem as DataRowView;
                     DataTable dataSrc = (DataTable)dataGridView1.DataSource;
                     dataSrc.Rows.Remove(dataRow.Row);
                     someColumnDeleted = true;
+
+                    history.Add(new Dictionary<String, Object> { { "Row", e.RowIndex }, { "Column", DeleteButtonColumn }, { "Value", cells } },
+                                new Dictionary<String, Object> { { "Row", e.RowIndex }, { "Column", DeleteButtonColumn }, { "Value", null } });
                 }
                 confirm.Close();
                 confirm.Dispose();
@@ -1528,6 +1562,8 @@ namespace UserManagementTool
             this.last_update = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.informationBtn = new System.Windows.Forms.Button();
             this.saveBtn = new System.Windows.Forms.Button();
+            this.undoBtn = new System.Windows.Forms.Button();
+            this.redoBtn = new System.Windows.Forms.Button();
             this.closeBtn = new System.Windows.Forms.Button();
             this.showPasswordBtn = new System.Windows.Forms.CheckBox();
             ((System.ComponentModel.ISupportInitialize)(this.dataGridView1)).BeginInit();
@@ -1663,6 +1699,26 @@ namespace UserManagementTool
             this.saveBtn.UseVisualStyleBackColor = false;
             this.saveBtn.Click += new System.EventHandler(this.saveBtn_Click);
             // 
+            // undoBtn
+            // 
+            resources.ApplyResources(this.undoBtn, "undoBtn");
+            this.undoBtn.BackColor = System.Drawing.Color.White;
+            this.undoBtn.FlatAppearance.BorderColor = System.Drawing.Color.White;
+            this.undoBtn.ForeColor = System.Drawing.Color.FromArgb(((int)(((byte)(80)))), ((int)(((byte)(80)))), ((int)(((byte)(80)))));
+            this.undoBtn.Name = "undoBtn";
+            this.undoBtn.UseVisualStyleBackColor = false;
+            this.undoBtn.Click += new System.EventHandler(this.undoBtn_Click);
+            // 
+            // redoBtn
+            // 
+            resources.ApplyResources(this.redoBtn, "redoBtn");
+            this.redoBtn.BackColor = System.Drawing.Color.White;
+            this.redoBtn.FlatAppearance.BorderColor = System.Drawing.Color.White;
+            this.redoBtn.ForeColor = System.Drawing.Color.FromArgb(((int)(((byte)(80)))), ((int)(((byte)(80)))), ((int)(((byte)(80)))));
+            this.redoBtn.Name = "redoBtn";
+            this.redoBtn.UseVisualStyleBackColor = false;
+            this.redoBtn.Click += new System.EventHandler(this.redoBtn_Click);
+            // 
             // closeBtn
             // 
             resources.ApplyResources(this.closeBtn, "closeBtn");
@@ -1691,6 +1747,8 @@ namespace UserManagementTool
             this.BackColor = System.Drawing.Color.DarkGray;
             this.Controls.Add(this.showPasswordBtn);
             this.Controls.Add(this.closeBtn);
+            this.Controls.Add(this.redoBtn);
+            this.Controls.Add(this.undoBtn);
             this.Controls.Add(this.saveBtn);
             this.Controls.Add(this.informationBtn);
             this.Controls.Add(this.openBtn);
@@ -1710,6 +1768,8 @@ namespace UserManagementTool
         private System.Windows.Forms.DataGridView dataGridView1;
         private System.Windows.Forms.Button informationBtn;
         private System.Windows.Forms.Button saveBtn;
+        private System.Windows.Forms.Button undoBtn;
+        private System.Windows.Forms.Button redoBtn;
         private System.Windows.Forms.Button closeBtn;
 
         private System.Windows.Forms.CheckBox showPasswordBtn;
