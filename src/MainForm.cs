@@ -923,6 +923,8 @@ namespace UserManagementTool
                     row.Cells[IsDirtyFlagColumn].Value = _IsNotDirty_;
                 }
             }
+            // The deletions are in the file now.
+            someColumnDeleted = false;
 
             // tmp.db is replaced with the saved database so the top-level user check on close
             // reads what was written.
@@ -938,8 +940,8 @@ namespace UserManagementTool
 
         private void closeBtn_Click(object sender, EventArgs e)
         {
+            // FormClosing disposes the form unless the close is cancelled.
             this.Close();
-            this.Dispose();
         }
 
         private void saveBtn_Click(object sender, EventArgs e)
@@ -1021,7 +1023,9 @@ namespace UserManagementTool
                     if (v == null)
                     {
                         // 行の削除
-                        dataGridView1.Rows.RemoveAt((int)data["Row"]);
+                        // Through the bound item, as CellContentClick deletes; Mono's Rows.RemoveAt
+                        // leaves the data row in place.
+                        dataSrc.Rows.Remove(((DataRowView)dataGridView1.Rows[(int)data["Row"]].DataBoundItem).Row);
                     }
                     else
                     {
@@ -1313,6 +1317,13 @@ namespace UserManagementTool
         {
             if (history == null) return;
 
+            // Mono keeps a row typed into the placeholder new row as that placeholder and fails
+            // when the edit moves on; ending the binding's pending edit first makes it a row.
+            if (e.RowIndex == dataGridView1.NewRowIndex)
+            {
+                dataGridView1.BindingContext[dataGridView1.DataSource].EndCurrentEdit();
+            }
+
             this.orgIsDirty = _IsNew_;
             if (isNullCell(e.RowIndex, IsDirtyFlagColumn) == false)
             {
@@ -1321,7 +1332,8 @@ namespace UserManagementTool
             this.orgData = dataGridView1.Rows[e.RowIndex].Cells[e.ColumnIndex].Value;
 
             //* 編集対象のデータがない場合は処理しない
-            if (dataGridView1.Rows[e.RowIndex].Cells[e.ColumnIndex].Value.ToString() == "")
+            // Mono gives the placeholder new row's cells null rather than DBNull.
+            if (isNullCell(e.RowIndex, e.ColumnIndex) || dataGridView1.Rows[e.RowIndex].Cells[e.ColumnIndex].Value.ToString() == "")
             {
                 return;
             }
@@ -1366,6 +1378,19 @@ namespace UserManagementTool
                 history.Add(undo, new Dictionary<String, Object> { { "Row", HeaderRow }, { "Column", col }, { "Value", newOrder } });
                 // リフレッシュ
                 dataGridView1.Refresh();
+            }
+        }
+
+        /// <summary>
+        /// Passes a press on a column header on to CellMouseDown, the only presses it handles;
+        /// Mono raises CellMouseDown for cells alone.
+        /// </summary>
+        private void dataGridView1_MouseDown(object sender, MouseEventArgs e)
+        {
+            DataGridView.HitTestInfo hit = dataGridView1.HitTest(e.X, e.Y);
+            if (hit.Type == DataGridViewHitTestType.ColumnHeader)
+            {
+                dataGridView1_CellMouseDown(sender, new DataGridViewCellMouseEventArgs(hit.ColumnIndex, HeaderRow, e.X, e.Y, e));
             }
         }
 
@@ -1626,7 +1651,7 @@ namespace UserManagementTool
             this.dataGridView1.CellContentClick += new System.Windows.Forms.DataGridViewCellEventHandler(this.dataGridView1_CellContentClick);
             this.dataGridView1.CellEndEdit += new System.Windows.Forms.DataGridViewCellEventHandler(this.dataGridView1_CellEndEdit);
             this.dataGridView1.CellFormatting += new System.Windows.Forms.DataGridViewCellFormattingEventHandler(this.dataGridView1_CellFormatting);
-            this.dataGridView1.CellMouseDown += new System.Windows.Forms.DataGridViewCellMouseEventHandler(this.dataGridView1_CellMouseDown);
+            this.dataGridView1.MouseDown += new System.Windows.Forms.MouseEventHandler(this.dataGridView1_MouseDown);
             this.dataGridView1.CellMouseUp += new System.Windows.Forms.DataGridViewCellMouseEventHandler(this.dataGridView1_CellMouseUp);
             this.dataGridView1.CellValidating += new System.Windows.Forms.DataGridViewCellValidatingEventHandler(this.dataGridView1_CellValidating);
             this.dataGridView1.EditingControlShowing += new System.Windows.Forms.DataGridViewEditingControlShowingEventHandler(this.dataGridView1_EditingControlShowing);
