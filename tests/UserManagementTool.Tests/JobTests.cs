@@ -175,7 +175,8 @@ public class JobTests
     [Fact]
     public void UndoAndRedoStepThroughAnEditAndADelete()
     {
-        using (Session s = Opened())
+        string file = MakeFile();
+        using (Session s = Opened(file))
         {
             s.Click("undoBtn");
             Assert.Equal(new[] { "operator1", "supervisor1", "admin1" }, s.Names());
@@ -194,6 +195,14 @@ public class JobTests
             Assert.Equal(new[] { "oper_x", "admin1" }, s.Names());
             s.Click("redoBtn");
             Assert.Equal(new[] { "oper_x", "admin1" }, s.Names());
+
+            s.Click("undoBtn");
+            s.Click("saveBtn");
+        }
+        using (Session s = Opened(file))
+        {
+            Assert.Equal(new[] { "oper_x", "supervisor1", "admin1" }, s.Names());
+            Assert.Equal(64, s[Password, 1].ToString().Length);
         }
     }
 }

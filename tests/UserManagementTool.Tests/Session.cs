@@ -129,7 +129,7 @@ sealed class Session : IDisposable
         return form => form.Controls.OfType<Button>().First(b => b.Text == text).PerformClick();
     }
 
-    static Action<Form> ChooseFile(string path)
+    public static Action<Form> ChooseFile(string path)
     {
         return form =>
         {
@@ -138,7 +138,7 @@ sealed class Session : IDisposable
         };
     }
 
-    static Action<Form> TypeKey(string key)
+    public static Action<Form> TypeKey(string key)
     {
         return form =>
         {
@@ -155,7 +155,7 @@ sealed class Session : IDisposable
             {
                 continue;
             }
-            if (form.GetType().Namespace == typeof(MainForm).Namespace)
+            if (form.GetType().Namespace == typeof(MainForm).Namespace && !(form is EnterEncKeyForm))
             {
                 Dialogs.Add(string.Join("\n", form.Controls.OfType<Control>().Where(c => c is Label || c is TextBox).Select(c => c.Text)));
             }
