@@ -1264,7 +1264,9 @@ namespace UserManagementTool
         {
             if (history == null) return;
 
-            if (e.RowIndex == dataGridView1.NewRowIndex || Equals(e.FormattedValue, dataGridView1[e.ColumnIndex, e.RowIndex].FormattedValue))
+            // Mono never sets IsCurrentCellDirty, and formats a group cell as its list position, so
+            // the edit is compared with the cell: a group by its list position, the rest as shown.
+            if (e.RowIndex == dataGridView1.NewRowIndex || (e.ColumnIndex == GroupColumn ? Equals(getGroupIndex(e.FormattedValue.ToString()), dataGridView1[e.ColumnIndex, e.RowIndex].Value) : Equals(e.FormattedValue, dataGridView1[e.ColumnIndex, e.RowIndex].FormattedValue)))
             {
                 return;
             }
@@ -1482,6 +1484,11 @@ namespace UserManagementTool
             if (dataGridView1.CurrentRow.Tag != null && dataGridView1.CurrentCell.ColumnIndex == PasswordDisplayColumn)
             {
                 e.Control.Text = dataGridView1.CurrentRow.Tag.ToString();
+            }
+            // Mono's group editor starts at the first group; it starts at the cell's own.
+            else if (dataGridView1.CurrentCell.ColumnIndex == GroupColumn && !isNullValue(dataGridView1.CurrentCell.Value))
+            {
+                ((ComboBox)e.Control).SelectedValue = dataGridView1.CurrentCell.Value;
             }
         }
 

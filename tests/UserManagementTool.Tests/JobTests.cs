@@ -46,12 +46,17 @@ public class JobTests
             Assert.True(s.Edit(Group, 0, 2));
             int row = s.Grid.NewRowIndex;
             Assert.True(s.Edit(Name, row, "new_user"));
+            s.Grid.CurrentCell = s.Grid[Group, 2];
+            s.Grid.BeginEdit(true);
+            s.Grid.EndEdit();
 
             Assert.Equal(new[] { "oper_x", "supervisor1", "admin1", "new_user" }, s.Names());
             Assert.Equal("ba7816bf8f01cfea414140de5dae2223b00361a396177a9cb410ff61f20015ad", s[Password, 1]);
             Assert.Equal("-1", s[LastUpdateInt, 1]);
             Assert.Equal("2", s[Group, 0].ToString());
             Assert.Equal(1, s[IsDirty, 0]);
+            Assert.Equal("2", s[Group, 2]);
+            Assert.Equal(0, s[IsDirty, 2]);
             Assert.Equal(1, s[IsDirty, row]);
         }
     }
