@@ -50,7 +50,6 @@ namespace UserManagementTool
             this.AcceptButton = this.yesBtn;
             this.CancelButton = this.noBtn;
             this.ClientSize = new System.Drawing.Size(360, 117);
-            this.ControlBox = false;
             this.Controls.Add(this.messageLabel);
             this.Controls.Add(this.yesBtn);
             this.Controls.Add(this.noBtn);

@@ -45,6 +45,7 @@ namespace UserManagementTool
             this.informationBox.Name = "informationBox";
             this.informationBox.ReadOnly = true;
             this.informationBox.ScrollBars = System.Windows.Forms.ScrollBars.Vertical;
+            this.informationBox.TabStop = false;
             this.informationBox.Size = new System.Drawing.Size(336, 220);
             // 
             // closeBtn
