@@ -208,6 +208,10 @@ public class JobTests
         {
             Assert.Equal(new[] { "oper_x", "supervisor1", "admin1" }, s.Names());
             Assert.Equal(64, s[Password, 1].ToString().Length);
+
+            s.Edit(Name, s.Grid.NewRowIndex, "new_user");
+            s.Click("undoBtn");
+            Assert.Equal(new[] { "oper_x", "supervisor1", "admin1" }, s.Names());
         }
     }
 }
