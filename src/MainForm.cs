@@ -875,7 +875,7 @@ namespace UserManagementTool
             //* 保存中ダイアログを表示
             SaveDataForm saveDlg = new SaveDataForm();
             saveDlg.CreateControl();
-            saveDlg.CreateGraphics();
+            saveDlg.CreateGraphics().Dispose();
             // Centres the dialog on the form: form at X=100, width 800, dialog width 300 gives
             // Left = 100 + 400 - 150 = 350.
             saveDlg.Left = Location.X + Width / 2 - saveDlg.Width / 2;
@@ -1241,7 +1241,7 @@ namespace UserManagementTool
                     dataGridView1[e.ColumnIndex, e.RowIndex].Value = getGroupIndex(dataGridView1[e.ColumnIndex, e.RowIndex].Value.ToString());
                 }
 
-                if (this.isNullCell(e.RowIndex, IsDirtyFlagColumn) == false && isNullValue(dataGridView1[IsDirtyFlagColumn, e.RowIndex].Value))
+                if (this.isNullCell(e.RowIndex, IsDirtyFlagColumn) == false && !isNullValue(dataGridView1[IsDirtyFlagColumn, e.RowIndex].Value))
                 {
                     isDirty = (int)dataGridView1[IsDirtyFlagColumn, e.RowIndex].Value;
                 }
@@ -1535,6 +1535,10 @@ namespace UserManagementTool
                         e.Cancel = true;
                         return;
                     }
+                }
+                else
+                {
+                    confirm.Dispose();
                 }
             }
 
