@@ -39,6 +39,7 @@ namespace UserManagementTool
         private String DataCreationFailed = Properties.Resources.ERR_DataCreationFailed;
         private String DeleteRowConfirmation = Properties.Resources.CNF_DeleteRowConfirmation;
         private String SecurityFileIsReaOnly = Properties.Resources.ERR_SecurityFileIsReaOnly;
+        private String SaveFailed = Properties.Resources.ERR_SaveFailed;
 
         private String CloseWithDirty = Properties.Resources.WRN_CloseWithDirty;
         private String CloseWithNoHiLevelUser = Properties.Resources.WRN_CloseWithNoHiLevelUser;
@@ -912,6 +913,7 @@ namespace UserManagementTool
             catch (Exception)
             {
                 saveDlg.Dispose();
+                ShowMessage(SaveFailed);
                 return false;
             }
 

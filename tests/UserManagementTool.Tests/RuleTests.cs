@@ -109,7 +109,7 @@ public class RuleTests
     }
 
     [Fact]
-    public void SaveRefusesRowsWithoutPasswordAndReadOnlyFiles()
+    public void SaveRefusesRowsWithoutPasswordAndReadOnlyFilesAndReportsAFailedWrite()
     {
         string file = MakeFile();
         byte[] before = File.ReadAllBytes(file);
@@ -125,6 +125,12 @@ public class RuleTests
             File.SetAttributes(file, FileAttributes.ReadOnly);
             s.Click("saveBtn", Press("OK"));
             Assert.Equal(s.Get<string>("SecurityFileIsReaOnly"), s.Dialogs.Last());
+
+            File.Delete(file);
+            Directory.CreateDirectory(file);
+            s.ClickDelete(row, Press("Yes"));
+            s.Click("saveBtn", Press("OK"));
+            Assert.Equal(s.Get<string>("SaveFailed"), s.Dialogs.Last());
         }
     }
 
