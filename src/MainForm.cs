@@ -24,7 +24,8 @@ namespace UserManagementTool
         /// </summary>
         private String TmpDBPath = TmpDir + @".\tmp.db";
         /// <summary>
-        /// Rebuilt from scratch on every save and then encrypted into the security file.
+        /// Rebuilt from scratch on every save and then encrypted into the security file. An open
+        /// reads the file's database here first, so a refused file leaves tmp.db as it was.
         /// </summary>
         private String TmpDBPath2 = TmpDir + @".\save.db";
 
@@ -476,10 +477,11 @@ namespace UserManagementTool
         }
 
         /// <summary>
-        /// securityFile changes only when the user confirms a file.
+        /// fileName is set only when the user confirms a file.
         /// </summary>
-        private bool selectFile()
+        private bool selectFile(out String fileName)
         {
+            fileName = null;
             //OpenFileDialogクラスのインスタンスを作成
             OpenFileDialog ofd = new OpenFileDialog();
 
@@ -501,7 +503,7 @@ namespace UserManagementTool
             if (ofd.ShowDialog() == DialogResult.OK)
             {
                 ofd.Dispose();
-                this.securityFile = ofd.FileName;
+                fileName = ofd.FileName;
                 return true;
             }
             ofd.Dispose();
@@ -550,7 +552,7 @@ namespace UserManagementTool
             dt.Columns["last_update"].ReadOnly = true;
 
             // DBからデータ選択
-            DataTable result = execQuery(TmpDBPath, @"SELECT users.name, users.password, user_group.name, users.last_update FROM users INNER JOIN user_group ON user_group.group_id = users.group_id");
+            DataTable result = execQuery(dbPath, @"SELECT users.name, users.password, user_group.name, users.last_update FROM users INNER JOIN user_group ON user_group.group_id = users.group_id");
 
             // dataTableへ
             foreach (DataRow row in result.Rows)
@@ -599,12 +601,14 @@ namespace UserManagementTool
         /// <summary>
         /// Steps run in order: decrypt, hash check, header parse, signature, write the database
         /// image, version, groups, users. Each failure returns before reaching the history
-        /// assignment.
+        /// assignment and the file name, key and header beside it, so a file already open keeps
+        /// them.
         /// </summary>
         private void openBtn_Click(object sender, EventArgs e)
         {
             //* セキュリティファイル(.bin)を開く
-            if (selectFile() == false)
+            String fileName;
+            if (selectFile(out fileName) == false)
             {
                 return;
             }
@@ -619,16 +623,15 @@ namespace UserManagementTool
             EnterEncKeyForm keyform = new EnterEncKeyForm();
             if (keyform.ShowDialog(this) == DialogResult.OK)
             {
-                Byte[] fileData = getFileData(securityFile);
+                Byte[] fileData = getFileData(fileName);
                 if (fileData == null)
                 {
                     keyform.Dispose();
                     ShowMessage(FileOpenFailed);
                     return;
                 }
-                key = keyform.key;
                 //* data.bin 復号
-                Byte[] data = decrypt(fileData, key);
+                Byte[] data = decrypt(fileData, keyform.key);
                 if (data == null)
                 {
                     keyform.Dispose();
@@ -636,26 +639,26 @@ namespace UserManagementTool
                     return;
                 }
 
-                if(isValidHash(data, key) == false)
+                if(isValidHash(data, keyform.key) == false)
                 {
                     keyform.Dispose();
-                    ShowMessage(String.Format(InvalidFileType, this.securityFile));
+                    ShowMessage(String.Format(InvalidFileType, fileName));
                     return;
                 }
 
                 //* data.bin のデコード
-                decryptedData = toUserData(data, key); 
-                if (decryptedData.isError == true)
+                UserData userData = toUserData(data, keyform.key); 
+                if (userData.isError == true)
                 {
                     keyform.Dispose();
-                    ShowMessage(String.Format(InvalidFileType, this.securityFile));
+                    ShowMessage(String.Format(InvalidFileType, fileName));
                     return;
                 }
 
-                if (decryptedData.header.signature != EXPORT_FILE_SIGNATURE)
+                if (userData.header.signature != EXPORT_FILE_SIGNATURE)
                 {
                     keyform.Dispose();
-                    ShowMessage(String.Format(InvalidFileType, this.securityFile));
+                    ShowMessage(String.Format(InvalidFileType, fileName));
                     return;
                 }
 
@@ -663,14 +666,15 @@ namespace UserManagementTool
                 try
                 {
                     // The SQLite file is the decrypted data after the 128-byte header.
-                    File.WriteAllBytes(TmpDBPath, decryptedData.data);
+                    File.WriteAllBytes(TmpDBPath2, userData.data);
 
                     //* バージョン情報取得
-                    if (!this.initDbInformation(TmpDBPath))
+                    String loadedVersion = dataVersion;
+                    if (!this.initDbInformation(TmpDBPath2))
                     {
                         keyform.Dispose();
                         // The partly read database is removed on each failure.
-                        File.Delete(TmpDBPath);
+                        File.Delete(TmpDBPath2);
                         ShowMessage(DataCreationFailed);
                         return;
                     }
@@ -679,22 +683,24 @@ namespace UserManagementTool
                     if (!dataVersion.Equals(SupportedDbVersion))
                     {
                         keyform.Dispose();
-                        File.Delete(TmpDBPath);
-                        ShowMessage(String.Format(InvalidFileType, this.securityFile));
+                        File.Delete(TmpDBPath2);
+                        dataVersion = loadedVersion;
+                        ShowMessage(String.Format(InvalidFileType, fileName));
                         return;
                     }
 
                     //* ユーザグループ
-                    if (!this.initGroupListView(TmpDBPath))
+                    if (!this.initGroupListView(TmpDBPath2))
                     {
                         keyform.Dispose();
-                        File.Delete(TmpDBPath);
+                        File.Delete(TmpDBPath2);
                         ShowMessage(DataCreationFailed);
                         return;
                     }
 
                     //* ユーザー一覧
-                    this.fillDataGridView(TmpDBPath);
+                    this.fillDataGridView(TmpDBPath2);
+                    File.Copy(TmpDBPath2, TmpDBPath, true);
                 }
                 catch(Exception)
                 {
@@ -704,6 +710,9 @@ namespace UserManagementTool
                 }
                 // Created only after a full load; its presence is what enables the other handlers.
                 history = new DataGridHistory();
+                securityFile = fileName;
+                key = keyform.key;
+                decryptedData = userData;
             }
             keyform.Dispose();
         }

@@ -28,7 +28,7 @@ public class RuleTests
         size = crypt.Encrypt(data, Key);
         byte[] encrypted = new byte[size];
         crypt.Get(encrypted, size);
-        string path = file + ".changed.bin";
+        string path = file + Guid.NewGuid() + ".bin";
         File.WriteAllBytes(path, encrypted);
         return path;
     }
@@ -50,11 +50,12 @@ public class RuleTests
         AssertOpenRefused(file, "InvalidKey", TypeKey("wrong"));
         AssertOpenRefused(Reencrypted(file, data => data[300] ^= 1, false), "InvalidFileType");
         AssertOpenRefused(Reencrypted(file, data => data[0] ^= 1, true), "InvalidFileType");
-        AssertOpenRefused(Reencrypted(file, data =>
+        Action<byte[]> otherVersion = data =>
         {
             int at = Encoding.ASCII.GetString(data).IndexOf("1.0.2");
             data[at + 4] = (byte)'1';
-        }, true), "InvalidFileType");
+        };
+        AssertOpenRefused(Reencrypted(file, otherVersion, true), "InvalidFileType");
 
         string vanishing = MakeFile();
         AssertOpenRefused(vanishing, "FileOpenFailed", form =>
@@ -62,6 +63,26 @@ public class RuleTests
             File.Delete(vanishing);
             TypeKey(Key)(form);
         });
+
+        using (Session s = Opened(file))
+        {
+            string other = Reencrypted(file, data => data[0] ^= 1, true);
+            byte[] before = File.ReadAllBytes(other);
+            string unsupported = Reencrypted(file, otherVersion, true);
+            s.Open(other, "wrong");
+            s.Open(other, Key);
+            s.Open(unsupported, Key);
+            s.Click("saveBtn");
+            Assert.Equal(before, File.ReadAllBytes(other));
+
+            s.Open(unsupported, Key);
+            s.Click("closeBtn");
+            Assert.True(s.Form.IsDisposed);
+        }
+        using (Session s = Opened(file))
+        {
+            Assert.Equal(3, s.Names().Length);
+        }
     }
 
     [Fact]
