@@ -27,7 +27,7 @@ namespace UserManagementTool
         /// Rebuilt from scratch on every save and then encrypted into the security file. An open
         /// reads the file's database here first, so a refused file leaves tmp.db as it was.
         /// </summary>
-        private String TmpDBPath2 = TmpDir + @".\save.db";
+        private String SaveDBPath = TmpDir + @".\save.db";
 
         //--文字列定義--
         private String InvalidRowData = Properties.Resources.ERR_InvalidRowData;
@@ -39,7 +39,7 @@ namespace UserManagementTool
         private String FileOpenFailed = Properties.Resources.ERR_FileOpenFailed;
         private String DataCreationFailed = Properties.Resources.ERR_DataCreationFailed;
         private String DeleteRowConfirmation = Properties.Resources.CNF_DeleteRowConfirmation;
-        private String SecurityFileIsReaOnly = Properties.Resources.ERR_SecurityFileIsReaOnly;
+        private String SecurityFileIsReadOnly = Properties.Resources.ERR_SecurityFileIsReadOnly;
         private String SaveFailed = Properties.Resources.ERR_SaveFailed;
 
         private String CloseWithDirty = Properties.Resources.WRN_CloseWithDirty;
@@ -64,7 +64,7 @@ namespace UserManagementTool
         /// Set when a row is deleted, because the deleted row's dirty flag disappears with it and
         /// FormClosing would otherwise see no change.
         /// </summary>
-        private Boolean someColumnDeleted;      //* ユーザー削除フラグ
+        private Boolean someRowDeleted;      //* ユーザー削除フラグ
         
         /// <summary>
         /// Kept after opening so save re-encrypts with the same key.
@@ -222,12 +222,12 @@ namespace UserManagementTool
         /// </summary>
         private const int _VALID = 0x00;
         private const int _NAME_CANCEL_NEW_NAME         = 0x01;
-        private const int _NAME_ALERADY_EXIT            = 0x02;
+        private const int _NAME_ALREADY_EXISTS            = 0x02;
         private const int _NAME_INVALID                    = 0x03;
 
         private const int _PWD_CANCEL_NEW_PWD = 0x01;
         private const int _PWD_NULL = 0x02;
-        private const int _PWD_NOT_SATYSFIED_RULE = 0x03;
+        private const int _PWD_NOT_SATISFIED_RULE = 0x03;
         private const int _PWD_NOT_CHANGED = 0x04;
 
         /// <summary>
@@ -245,9 +245,9 @@ namespace UserManagementTool
             {
                 File.Delete(TmpDBPath);
             }
-            if (File.Exists(TmpDBPath2))
+            if (File.Exists(SaveDBPath))
             {
-                File.Delete(TmpDBPath2);
+                File.Delete(SaveDBPath);
             }
         }
 
@@ -666,15 +666,15 @@ namespace UserManagementTool
                 try
                 {
                     // The SQLite file is the decrypted data after the 128-byte header.
-                    File.WriteAllBytes(TmpDBPath2, userData.data);
+                    File.WriteAllBytes(SaveDBPath, userData.data);
 
                     //* バージョン情報取得
                     String loadedVersion = dataVersion;
-                    if (!this.initDbInformation(TmpDBPath2))
+                    if (!this.initDbInformation(SaveDBPath))
                     {
                         keyform.Dispose();
                         // The partly read database is removed on each failure.
-                        File.Delete(TmpDBPath2);
+                        File.Delete(SaveDBPath);
                         ShowMessage(DataCreationFailed);
                         return;
                     }
@@ -683,24 +683,24 @@ namespace UserManagementTool
                     if (!dataVersion.Equals(SupportedDbVersion))
                     {
                         keyform.Dispose();
-                        File.Delete(TmpDBPath2);
+                        File.Delete(SaveDBPath);
                         dataVersion = loadedVersion;
                         ShowMessage(String.Format(InvalidFileType, fileName));
                         return;
                     }
 
                     //* ユーザグループ
-                    if (!this.initGroupListView(TmpDBPath2))
+                    if (!this.initGroupListView(SaveDBPath))
                     {
                         keyform.Dispose();
-                        File.Delete(TmpDBPath2);
+                        File.Delete(SaveDBPath);
                         ShowMessage(DataCreationFailed);
                         return;
                     }
 
                     //* ユーザー一覧
-                    this.fillDataGridView(TmpDBPath2);
-                    File.Copy(TmpDBPath2, TmpDBPath, true);
+                    this.fillDataGridView(SaveDBPath);
+                    File.Copy(SaveDBPath, TmpDBPath, true);
                 }
                 catch(Exception)
                 {
@@ -786,7 +786,7 @@ namespace UserManagementTool
         private bool insertDbInformation()
         {
             string query = "INSERT INTO db_information values('Version', '" + dataVersion + "');";
-            if (execQuery(TmpDBPath2, query) == null)
+            if (execQuery(SaveDBPath, query) == null)
             {
                 return false;
             }
@@ -813,7 +813,7 @@ namespace UserManagementTool
             }
             if (query.Length > 0)
             {
-                if (execQuery(TmpDBPath2, query.ToString()) == null)
+                if (execQuery(SaveDBPath, query.ToString()) == null)
                 {
                     return false;
                 }
@@ -848,7 +848,7 @@ namespace UserManagementTool
             {
                 if (query.Length > 0)
                 {
-                    if (execQuery(TmpDBPath2, query.ToString()) == null)
+                    if (execQuery(SaveDBPath, query.ToString()) == null)
                     {
                         return false;
                     }
@@ -870,16 +870,16 @@ namespace UserManagementTool
             // Hidden files are refused along with read-only ones.
             if ((attr & FileAttributes.ReadOnly) == FileAttributes.ReadOnly || (attr & FileAttributes.Hidden) == FileAttributes.Hidden)
             {
-                ShowMessage(SecurityFileIsReaOnly);
+                ShowMessage(SecurityFileIsReadOnly);
                 return false;
             }
 
             //* 一次ファイル初期化
-            if (File.Exists(TmpDBPath2))
+            if (File.Exists(SaveDBPath))
             {
                 // save.db must start empty; CREATE TABLE IF NOT EXISTS would otherwise keep old
                 // rows and the inserts would collide on primary keys.
-                File.Delete(TmpDBPath2);
+                File.Delete(SaveDBPath);
             }
 
             //* 保存中ダイアログを表示
@@ -893,7 +893,7 @@ namespace UserManagementTool
             saveDlg.Show(this);
 
             //* テーブル作成
-            this.execQuery(TmpDBPath2, @"CREATE TABLE IF NOT EXISTS db_information (KEY TEXT PRIMARY KEY, value TEXT);CREATE TABLE IF NOT EXISTS user_group(group_id INTEGER PRIMARY KEY, name TEXT, security_level INTEGER);CREATE TABLE IF NOT EXISTS users(name TEXT PRIMARY KEY NOT NULL, password TEXT, group_id INTEGER NOT NULL REFERENCES user_group,last_update INTEGER);");
+            this.execQuery(SaveDBPath, @"CREATE TABLE IF NOT EXISTS db_information (KEY TEXT PRIMARY KEY, value TEXT);CREATE TABLE IF NOT EXISTS user_group(group_id INTEGER PRIMARY KEY, name TEXT, security_level INTEGER);CREATE TABLE IF NOT EXISTS users(name TEXT PRIMARY KEY NOT NULL, password TEXT, group_id INTEGER NOT NULL REFERENCES user_group,last_update INTEGER);");
 
             //* SQLiteにデータを書き込み
             if (!insertDbInformation() || !insertGroups() || !insertUsers())
@@ -906,7 +906,7 @@ namespace UserManagementTool
             //* db.tmp  -> data.bin
             try
             {
-                Byte[] data = getFileData(TmpDBPath2);
+                Byte[] data = getFileData(SaveDBPath);
 
                 UserData save = new UserData();
                 // Reuses the header from the opened file, so its orgHeader is what gets written.
@@ -935,7 +935,7 @@ namespace UserManagementTool
                 }
             }
             // The deletions are in the file now.
-            someColumnDeleted = false;
+            someRowDeleted = false;
 
             // tmp.db is replaced with the saved database so the top-level user check on close
             // reads what was written.
@@ -943,7 +943,7 @@ namespace UserManagementTool
             {
                 File.Delete(TmpDBPath);
             }
-            File.Copy(TmpDBPath2, TmpDBPath);
+            File.Copy(SaveDBPath, TmpDBPath);
 
             saveDlg.notifyClose();
             return true;
@@ -1121,12 +1121,12 @@ namespace UserManagementTool
                 }
             }
 
-            String valid = dataGridView1.Rows[row].Cells[NameColumn].EditedFormattedValue.ToString();
+            String editedName = dataGridView1.Rows[row].Cells[NameColumn].EditedFormattedValue.ToString();
             //* 1 名前重複禁止
             foreach (DataGridViewRow r in dataGridView1.Rows)
             {
-                if (r.Index != row && !System.DBNull.Value.Equals(r.Cells[NameColumn].Value) && r.Cells[NameColumn].Value != null && r.Cells[NameColumn].Value.ToString().Equals(valid))
-                    return _NAME_ALERADY_EXIT;
+                if (r.Index != row && !System.DBNull.Value.Equals(r.Cells[NameColumn].Value) && r.Cells[NameColumn].Value != null && r.Cells[NameColumn].Value.ToString().Equals(editedName))
+                    return _NAME_ALREADY_EXISTS;
             }
 
             //* 2 ユーザー名使用文字制限
@@ -1172,19 +1172,19 @@ namespace UserManagementTool
                 Regex rgx_passCheck = new Regex("^(?=.*[a-z])(?=.*[A-Z])(?=.*\\d)(?=.*[^\\da-zA-Z]).{8,50}$");
                 Match valid_password = rgx_passCheck.Match(value.ToString());
 
-                if (!valid_password.Success) return _PWD_NOT_SATYSFIED_RULE;
+                if (!valid_password.Success) return _PWD_NOT_SATISFIED_RULE;
             }
             else
             {
                 if (value.ToString().Length < 3)
                 {
-                    return _PWD_NOT_SATYSFIED_RULE;
+                    return _PWD_NOT_SATISFIED_RULE;
                 }
                 String pass = value.ToString();
                 Regex rgx_passCheck = new Regex(@"\S");
 
                 Match valid_password = rgx_passCheck.Match(value.ToString());
-                if (!valid_password.Success) return _PWD_NOT_SATYSFIED_RULE;
+                if (!valid_password.Success) return _PWD_NOT_SATISFIED_RULE;
             }
 
             return _VALID;
@@ -1297,7 +1297,7 @@ namespace UserManagementTool
                         discardEdit(e.ColumnIndex, e.RowIndex);
                         break;
                     case _PWD_NULL:
-                    case _PWD_NOT_SATYSFIED_RULE:
+                    case _PWD_NOT_SATISFIED_RULE:
                        KeepEditOrDiscard(PasswordRuleNotSatisfied, e);
                         break;
                     default:
@@ -1314,7 +1314,7 @@ namespace UserManagementTool
                     case _NAME_INVALID:
                         KeepEditOrDiscard(UserNameInvalid, e);
                         break;
-                    case _NAME_ALERADY_EXIT:
+                    case _NAME_ALREADY_EXISTS:
                        KeepEditOrDiscard(String.Format(UserNameExisted, dataGridView1.CurrentCell.EditedFormattedValue.ToString()), e);
                         break;
                     default:
@@ -1451,7 +1451,7 @@ namespace UserManagementTool
                     DataRowView dataRow = row.DataBoundItem as DataRowView;
                     DataTable dataSrc = (DataTable)dataGridView1.DataSource;
                     dataSrc.Rows.Remove(dataRow.Row);
-                    someColumnDeleted = true;
+                    someRowDeleted = true;
 
                     history.Add(new Dictionary<String, Object> { { "Row", e.RowIndex }, { "Column", DeleteButtonColumn }, { "Value", cells } },
                                 new Dictionary<String, Object> { { "Row", e.RowIndex }, { "Column", DeleteButtonColumn }, { "Value", null } });
@@ -1519,7 +1519,7 @@ namespace UserManagementTool
             if (history == null) return;
 
             // Any deletion or any nonzero row flag counts as unsaved.
-            bool isDirty = someColumnDeleted;
+            bool isDirty = someRowDeleted;
             if (isDirty == false)
             { 
                 foreach (DataGridViewRow row in dataGridView1.Rows)

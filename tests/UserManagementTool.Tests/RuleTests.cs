@@ -145,7 +145,7 @@ public class RuleTests
 
             File.SetAttributes(file, FileAttributes.ReadOnly);
             s.Click("saveBtn", Press("OK"));
-            Assert.Equal(s.Get<string>("SecurityFileIsReaOnly"), s.Dialogs.Last());
+            Assert.Equal(s.Get<string>("SecurityFileIsReadOnly"), s.Dialogs.Last());
 
             File.Delete(file);
             Directory.CreateDirectory(file);
