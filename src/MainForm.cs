@@ -298,8 +298,7 @@ namespace UserManagementTool
                 error.isError = true;
                 return error;
             }
-            UserData ret = new UserData(data);
-            return ret;
+            return new UserData(data);
         }
 
         /// <summary>
@@ -570,7 +569,7 @@ namespace UserManagementTool
                 }
                 else
                 {
-                    r["last_update"] = stringToDateTime(row[3].ToString()).ToString();
+                    r["last_update"] = lastTime.ToString();
                 }
                 r["password"] = row[1].ToString();
                 r["is_dirty"] = _IsNotDirty_;
@@ -829,7 +828,7 @@ namespace UserManagementTool
         private bool insertUsers()
         {
             StringBuilder query = new StringBuilder(16000);
-            foreach (DataGridViewRow row in dataGridView1.Rows.Cast<DataGridViewRow>())
+            foreach (DataGridViewRow row in dataGridView1.Rows)
             {
                 // Skips the placeholder new row at the bottom of the grid.
                 if (row.IsNewRow)
@@ -845,13 +844,11 @@ namespace UserManagementTool
                 }
             }
 
+            if (query.Length > 0)
             {
-                if (query.Length > 0)
+                if (execQuery(SaveDBPath, query.ToString()) == null)
                 {
-                    if (execQuery(SaveDBPath, query.ToString()) == null)
-                    {
-                        return false;
-                    }
+                    return false;
                 }
             }
 
@@ -1006,7 +1003,7 @@ namespace UserManagementTool
         /// Value removes the row, a dictionary re-inserts it. Otherwise a new row is removed or a
         /// cell value restored.
         /// </summary>
-        private void updateCell(System.Collections.Generic.Dictionary<String, Object> data)
+        private void updateCell(Dictionary<String, Object> data)
         {
             if (data != null)
             {
@@ -1029,7 +1026,7 @@ namespace UserManagementTool
                 else if ((int)data["Column"] == DeleteButtonColumn)
                 {
                     DataTable dataSrc = (DataTable)dataGridView1.DataSource;
-                    System.Collections.Generic.Dictionary<String, Object> v = (System.Collections.Generic.Dictionary<String, Object>)data["Value"];
+                    Dictionary<String, Object> v = (Dictionary<String, Object>)data["Value"];
 
                     if (v == null)
                     {
@@ -1130,7 +1127,6 @@ namespace UserManagementTool
             }
 
             //* 2 ユーザー名使用文字制限
-            String userName = value.ToString();
             // .NET's \d also matches non-ASCII decimal digits, so those are accepted.
             Regex rgx_nameCheck = new Regex("[^a-zA-Z\\d_]");
 
@@ -1167,8 +1163,6 @@ namespace UserManagementTool
             //パスワードポリシー
             if (decryptedData.header.enablePasswordManagement == 1 && decryptedData.header.enablePasswordStrength == 1 && decryptedData.header.isComplexPassword == 1)
             {
-                String userPassword = value.ToString();
-
                 Regex rgx_passCheck = new Regex("^(?=.*[a-z])(?=.*[A-Z])(?=.*\\d)(?=.*[^\\da-zA-Z]).{8,50}$");
                 Match valid_password = rgx_passCheck.Match(value.ToString());
 
@@ -1180,7 +1174,6 @@ namespace UserManagementTool
                 {
                     return _PWD_NOT_SATISFIED_RULE;
                 }
-                String pass = value.ToString();
                 Regex rgx_passCheck = new Regex(@"\S");
 
                 Match valid_password = rgx_passCheck.Match(value.ToString());
@@ -1439,7 +1432,7 @@ namespace UserManagementTool
                     DataGridViewRow row = dataGridView1.Rows[e.RowIndex];
 
                     //** undo用辞書
-                    System.Collections.Generic.Dictionary<String, Object> cells = new System.Collections.Generic.Dictionary<String, Object>();
+                    Dictionary<String, Object> cells = new Dictionary<String, Object>();
                     cells["name"] = row.Cells[NameColumn].Value.ToString();
                     cells["password_disp"] = row.Cells[PasswordDisplayColumn].Value.ToString();
                     cells["group_name"] = row.Cells[GroupColumn].Value.ToString();
