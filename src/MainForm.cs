@@ -128,10 +128,7 @@ namespace UserManagementTool
 
                 //* ハッシュ取得
                 hash = new byte[EXPORT_FILE_HASH_LEN];
-                // Copies from a fixed offset 4 and length 32 while ofs advances by
-                // EXPORT_FILE_HASH_LEN; both must agree for the later fields to line up at offset
-                // 36.
-                Array.Copy(data, 4, hash, 0, 32);
+                Array.Copy(data, ofs, hash, 0, EXPORT_FILE_HASH_LEN);
                 ofs += EXPORT_FILE_HASH_LEN;
 
                 //* ダウンロード可能レベル (U32)
@@ -558,7 +555,7 @@ namespace UserManagementTool
             {
                 DataRow r = dt.NewRow();
                 r["name"] = row[0].ToString();
-                r["password_disp"] = "-";
+                r["password_disp"] = HashValueString;
                 r["group_name"] = getGroupIndex(row[2].ToString());
                 DateTime lastTime = stringToDateTime(row[3].ToString());
                 // A negative stamp, such as the -1 written for a password changed in this tool,
@@ -581,10 +578,10 @@ namespace UserManagementTool
 
             // DataGridView
             dataGridView1.DataSource = dt;
-            // Indexes 5–7 exist only after the bind auto-generates them.
-            dataGridView1.Columns[6].Visible = false;  // Hide the "is_dirty" column.
-            dataGridView1.Columns[5].Visible = false;  // Hide the "password" column.
-            dataGridView1.Columns[7].Visible = false;
+            // The hidden columns exist only after the bind auto-generates them.
+            dataGridView1.Columns[IsDirtyFlagColumn].Visible = false;
+            dataGridView1.Columns[ActPasswordColumn].Visible = false;
+            dataGridView1.Columns[ActLastUpdateColumn].Visible = false;
 
             return true;
         }
@@ -1075,8 +1072,7 @@ namespace UserManagementTool
                             dataSrc.Rows.Add(dataSrc.NewRow());
                         }
 
-                        // Column - 1 is the grid-to-table offset from toDataSourceCell.
-                        dataSrc.Rows[(int)data["Row"]][(int)data["Column"] - 1] = data["Value"];
+                        dataSrc.Rows[(int)data["Row"]][toDataSourceCell((int)data["Column"])] = data["Value"];
                         dataGridView1[(int)data["Column"], (int)data["Row"]].Value = data["Value"].ToString();
                         dataGridView1[IsDirtyFlagColumn, (int)data["Row"]].Value = data["IsDirty"];
                     }
