@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
-using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 using System.Text.RegularExpressions;
@@ -64,7 +63,7 @@ namespace UserManagementTool
         /// Set when a row is deleted, because the deleted row's dirty flag disappears with it and
         /// FormClosing would otherwise see no change.
         /// </summary>
-        private Boolean someRowDeleted;      //* ユーザー削除フラグ
+        private Boolean someRowDeleted;         //* ユーザー削除フラグ
         
         /// <summary>
         /// Kept after opening so save re-encrypts with the same key.
@@ -219,7 +218,7 @@ namespace UserManagementTool
         /// </summary>
         private const int _VALID = 0x00;
         private const int _NAME_CANCEL_NEW_NAME         = 0x01;
-        private const int _NAME_ALREADY_EXISTS            = 0x02;
+        private const int _NAME_ALREADY_EXISTS          = 0x02;
         private const int _NAME_INVALID                    = 0x03;
 
         private const int _PWD_CANCEL_NEW_PWD = 0x01;
